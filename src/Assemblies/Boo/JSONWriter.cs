@@ -1,0 +1,46 @@
+[System.Serializable]
+public class MyJsonWriter : LitJson.JsonWriter
+{
+	public MyJsonWriter(System.Text.StringBuilder sb) : base(sb)
+	{
+	}
+	public virtual void Write(UnityEngine.Vector3 v)
+	{
+		WriteArrayStart();
+		base.Write(( double)v.x);
+		base.Write(( double)v.y);
+		base.Write(( double)v.z);
+		WriteArrayEnd();
+	}
+	public virtual void Write(UnityEngine.Vector2 v)
+	{
+		WriteArrayStart();
+		base.Write(( double)v.x);
+		base.Write(( double)v.y);
+		WriteArrayEnd();
+	}
+	public virtual void Write(string prop, UnityEngine.Vector3 v)
+	{
+		WritePropertyName(prop);
+		Write(v);
+	}
+	public virtual void Write(string prop, UnityEngine.Vector2 v)
+	{
+		WritePropertyName(prop);
+		Write(v);
+	}
+	public virtual void Write(string prop, float v)
+	{
+		WritePropertyName(prop);
+		base.Write(( double)v);
+	}
+}
+[System.Serializable]
+public class ToStringJsonWriter : MyJsonWriter
+{
+	private object sb;
+	public virtual string  GetString()
+	{
+		return sb.ToString();
+	}
+}

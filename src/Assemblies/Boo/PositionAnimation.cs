@@ -1,0 +1,49 @@
+[System.Serializable]
+public class PositionAnimation : UnityEngine.MonoBehaviour
+{
+	public ParameterAnimation anim;
+	public UnityEngine.Vector3 offset;
+	public float decayPow;
+	public float numCycles;
+	public bool doDecay;
+	public bool passive;
+	private UnityEngine.Vector3 origPosition;
+	public PositionAnimation()
+	{
+		anim = new ParameterAnimation();
+		decayPow = ( float)2;
+		numCycles = ( float)2;
+		doDecay = true;
+	}
+	public virtual void  Awake()
+	{
+		origPosition = transform.localPosition;
+		anim.Awake();
+	}
+	public virtual void  Start()
+	{
+	}
+	public virtual void  Play()
+	{
+		anim.Play();
+	}
+	public virtual void  Stop()
+	{
+		anim.Stop();
+	}
+	public virtual UnityEngine.Vector3 GetCurrentOffset()
+	{
+		float frac = anim.GetFraction();
+		float osc = UnityEngine.Mathf.Sin((( float)6.2831855) * numCycles * frac);
+		float decay = 1    - UnityEngine.Mathf.Pow(frac, decayPow);
+		if (!doDecay)
+			decay = ( float)1;
+		return osc * offset * decay;
+	}
+	public virtual void  Update()
+	{
+		anim.Update();
+		if (anim.IsPlaying() && !passive)
+			transform.localPosition = origPosition + GetCurrentOffset();
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[System.Serializable]
+public enum PlayerState {
+	Idle,
+	Walking,
+	Jumping
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[System.Serializable]
+public enum MoverState {
+	STILL,
+	TARGET,
+	DIRECTION
+}
