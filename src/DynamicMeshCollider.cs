@@ -7,6 +7,13 @@ public class DynamicMeshCollider : MonoBehaviour
 	{
 		if (gameObject.GetComponent(typeof(MeshFilter)) == null)
 			gameObject.AddComponent(typeof(MeshFilter));
+		if (gameObject.GetComponent(typeof(MeshCollider)) == null)
+			gameObject.AddComponent(typeof(MeshCollider));
+	}
+	
+	public virtual void OnMeshChanged ()
+	{
+		(gameObject.GetComponent(typeof(MeshCollider)) as MeshCollider).sharedMesh = GetMesh();
 	}
 	
 	public virtual Mesh GetMesh ()

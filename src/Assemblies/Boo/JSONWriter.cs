@@ -39,6 +39,13 @@ public class MyJsonWriter : LitJson.JsonWriter
 public class ToStringJsonWriter : MyJsonWriter
 {
 	private object sb;
+	public ToStringJsonWriter() : this(new System.Text.StringBuilder())
+	{
+	}
+	private ToStringJsonWriter(System.Text.StringBuilder sb) : base(sb)
+	{
+		this.sb = sb;
+	}
 	public virtual string  GetString()
 	{
 		return sb.ToString();

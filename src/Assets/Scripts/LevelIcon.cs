@@ -48,13 +48,13 @@ public class LevelIcon : MonoBehaviour
 
     }
 
-    void OnIsBeatenChanged(bool isBeaten)
+    public void OnIsBeatenChanged(bool isBeaten)
     {
         beatIcon.SetActive(isBeaten);
         unbeatIcon.SetActive(!isBeaten);
     }
 
-    void OnNotBeatError()
+    public void OnNotBeatError()
     {
         unbeatIcon.GetComponent<PositionAnimation>().Play();
     }

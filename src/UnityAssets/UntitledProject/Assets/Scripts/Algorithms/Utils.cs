@@ -6,6 +6,9 @@ using UnityScript.Lang;
 [System.Serializable]
 public class Utils : MonoBehaviour
 {
+    public const float HALFPI = Mathf.PI / 2;
+    public const float QTRPI = Mathf.PI / 4;
+
     public static bool Assert(bool condition) {
         if (!condition)
             Debug.LogError ("Assert failed");
