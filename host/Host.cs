@@ -166,6 +166,7 @@ namespace Host
 			star.lockedSound = Clip("goalLocked");
 			star.lockSprite = Obj("lock", carrot.transform, 0, 0, typeof(Renderer)).GetComponent<Renderer>();
 			star.starSprite = Obj("star", carrot.transform, 0, 0, typeof(Renderer), typeof(Pulser)).GetComponent<Renderer>();
+			star.starSprite.material.mainTexture = new Texture { name = "star" };
 			star.altTextures = new Texture[] { new Texture { name = "altStar" } };
 			star.altScales = new float[] { 1.5f };
 			gc.carrotPrefab = Prefab(carrot, false);
@@ -234,7 +235,7 @@ namespace Host
 			}
 			if (!grounded || !player.activeInHierarchy) return;
 			Rigidbody rb = player.GetComponent<Rigidbody>();
-			if (rb.velocity.y > 0) { grounded = false; return; }
+			if (rb.velocity.y > 0 || player.transform.position.y > groundY) { grounded = false; return; }
 			rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z);
 			player.transform.position = new Vector3(player.transform.position.x, groundY, player.transform.position.z);
 			player.SendMessage("OnCollisionStay", Ground(), SendMessageOptions.DontRequireReceiver);

@@ -125,7 +125,7 @@ namespace UnityEngine
 		static float Wrap(float a) {
 			a %= 360f;
 			if (a < 0) a += 360f;
-			return a;
+			return a == 0 ? 0 : a;
 		}
 
 		// rotation whose forward is view and whose up is as near to up as it can be
