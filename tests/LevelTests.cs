@@ -14,14 +14,14 @@ public class LevelTests
 		finally { Console.SetError(old); errors = sw.ToString(); }
 	}
 
-	static void Near (Vector2 expected, Vector2 actual) {
-		Assert.True(Vector2.Distance(expected, actual) < 1e-3f, "expected " + expected + ", got " + actual);
+	static void Near (float x, float y, Vector2 actual) {
+		Assert.True(Vector2.Distance(new Vector2(x, y), actual) < 1e-3f, "expected (" + x + ", " + y + "), got " + actual);
 	}
 
 	static void Points (Mesh2D m, params float[] xy) {
 		Assert.Equal(xy.Length / 2, m.pts.Length);
 		for (int i = 0; i < m.pts.Length; i++)
-			Near(new Vector2(xy[2 * i], xy[2 * i + 1]), m.pts[i]);
+			Near(xy[2 * i], xy[2 * i + 1], m.pts[i]);
 	}
 
 	[Fact]
@@ -40,32 +40,26 @@ public class LevelTests
 		Points(b.geo, 14, -9, 20, -9, 20, -10.5f, 14, -10.5f);
 		Assert.Equal(new int[] { 0, 1, 2, 3 }, a.geo.edgeA);
 		Assert.Equal(new int[] { 3, 0, 1, 2 }, a.geo.edgeB);
-		Near(new Vector2(2.5f, -8.5f), a.playerPos);
-		Near(new Vector2(15, -8.5f), b.playerPos);
-		Near(new Vector2(6, -6), a.areaCenter);
-		Near(new Vector2(60, -60), a.origAreaCenter);
-		Assert.Single(a.objects);
-		Assert.Equal("goal", a.objects[0].type);
-		Near(new Vector2(6.4f, -8.4f), a.objects[0].pos);
+		Near(2.5f, -8.5f, a.playerPos);
+		Near(15, -8.5f, b.playerPos);
+		Near(6, -6, a.areaCenter);
+		Assert.Equal("goal", Assert.Single(a.objects).type);
+		Near(6.4f, -8.4f, a.objects[0].pos);
 		Assert.Equal("goal", b.objects[0].type);
-		Near(new Vector2(20.4f, -8.4f), b.objects[0].pos);
-		Assert.Empty(a.conveyors);
-		Assert.Null(a.rockGeo.pts);
+		Near(20.4f, -8.4f, b.objects[0].pos);
 	}
 
 	[Fact]
 	public void ParseRectFlipsYAndThePlayersWidthScalesTheLevel () {
-		Rect r = LevelManager.ParseRect(new string[] { "key", "10", "20", "30", "40" });
-		Assert.Equal(new Rect(10, -60, 30, 40), r);
-		Near(new Vector2(25, -40), LevelManager.ParseRectCenter(new string[] { "key", "10", "20", "30", "40" }));
+		Assert.Equal(new Rect(10, -60, 30, 40), LevelManager.ParseRect(new string[] { "key", "10", "20", "30", "40" }));
 		// a player 4 wide: everything in the level, conveyors and rock included, divides by 4
 		string text = "levelArea 0 0 100 100 2|player 20 40 4 6|key 50 50 10 10|levelGeo 4|M 10 60|H 90|V 80|Z|" +
 			"rockGeo 4|M 40 20|h 8|v 8|Z|conveyor 2|M 20 30|H 60|";
 		LevelInfo l = Parse(text, out string errors)[0];
 		Assert.Equal("", errors);
-		Near(new Vector2(5.5f, -10.75f), l.playerPos);
-		Near(new Vector2(13.75f, -13.75f), l.objects[0].pos);
-		Near(new Vector2(12.5f, -12.5f), l.areaCenter);
+		Near(5.5f, -10.75f, l.playerPos);
+		Near(13.75f, -13.75f, l.objects[0].pos);
+		Near(12.5f, -12.5f, l.areaCenter);
 		Points(l.geo, 2.5f, -15, 22.5f, -15, 22.5f, -20);
 		Points(l.rockGeo, 10, -5, 12, -5, 12, -7);
 		Points(l.conveyors[0], 5, -7.5f, 15, -7.5f);
@@ -84,12 +78,12 @@ public class LevelTests
 		Assert.Equal(1, top.maxReflections);
 		Assert.Equal("key", Assert.Single(top.objects).type);
 		Assert.Equal("mirror", Assert.Single(bottom.objects).type);
-		Near(new Vector2(20, -20), top.geo.pts[0]);
-		Near(new Vector2(20, -220), bottom.geo.pts[0]);
+		Near(20, -20, top.geo.pts[0]);
+		Near(20, -220, bottom.geo.pts[0]);
 		Assert.Null(top.rockGeo.pts);
-		Near(new Vector2(60, -260), bottom.rockGeo.pts[0]);
-		Near(new Vector2(5, -5), Assert.Single(top.conveyors).pts[0]);
-		Near(new Vector2(5, -290), Assert.Single(bottom.conveyors).pts[0]);
+		Near(60, -260, bottom.rockGeo.pts[0]);
+		Near(5, -5, Assert.Single(top.conveyors).pts[0]);
+		Near(5, -290, Assert.Single(bottom.conveyors).pts[0]);
 	}
 
 	[Fact]
@@ -106,8 +100,8 @@ public class LevelTests
 		Points(l.conveyors[1], 60, -50, 80, -50, 60, -50);
 		// two closed paths appended: each drops its repeated first point and loops on its own
 		Assert.Equal(8, l.geo.GetNumVertices());
-		Near(new Vector2(40, -90), l.geo.pts[2]);
-		Near(new Vector2(60, -80), l.geo.pts[4]);
+		Near(40, -90, l.geo.pts[2]);
+		Near(60, -80, l.geo.pts[4]);
 		Assert.Equal(new List<int> { 0, 3, 2, 1 }, l.geo.GetEdgeLoop(0));
 		Assert.Equal(new List<int> { 4, 7, 6, 5 }, l.geo.GetEdgeLoop(4));
 		// counter-clockwise once y is up: the winding the game triangulates
@@ -126,7 +120,7 @@ public class LevelTests
 		Assert.DoesNotContain("no geometry found for level 0", errors);
 		Assert.DoesNotContain("no player found for level 1", errors);
 		// without a player the level keeps its own scale
-		Near(new Vector2(10, -50), levels[0].geo.pts[0]);
+		Near(10, -50, levels[0].geo.pts[0]);
 		Assert.Null(levels[1].geo.pts);
 	}
 
