@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Check;
 
 public class GeometryTests
 {
@@ -38,17 +39,6 @@ public class GeometryTests
 		return areas;
 	}
 
-	static string Errors (Action act) {
-		TextWriter old = Console.Error;
-		StringWriter sw = new StringWriter();
-		Console.SetError(sw);
-		try { act(); } finally { Console.SetError(old); }
-		return sw.ToString();
-	}
-
-	static void Near (float x, float y, Vector2 actual) {
-		Assert.True(Vector2.Distance(V(x, y), actual) < 1e-3f, "expected " + V(x, y) + ", got " + actual);
-	}
 
 	static bool HasEdge (Mesh2D m, float ax, float ay, float bx, float by) {
 		for (int e = 0; e < m.GetNumEdges(); e++)

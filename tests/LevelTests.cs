@@ -3,19 +3,14 @@ using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Check;
 
 public class LevelTests
 {
 	static List<LevelInfo> Parse (string text, out string errors) {
-		TextWriter old = Console.Error;
-		StringWriter sw = new StringWriter();
-		Console.SetError(sw);
-		try { return LevelManager.ParseLevels(new StringReader(text.Replace("|", "\n"))); }
-		finally { Console.SetError(old); errors = sw.ToString(); }
-	}
-
-	static void Near (float x, float y, Vector2 actual) {
-		Assert.True(Vector2.Distance(new Vector2(x, y), actual) < 1e-3f, "expected (" + x + ", " + y + "), got " + actual);
+		List<LevelInfo> levels = null;
+		errors = Errors(() => levels = LevelManager.ParseLevels(new StringReader(text.Replace("|", "\n"))));
+		return levels;
 	}
 
 	static void Points (Mesh2D m, params float[] xy) {

@@ -4,20 +4,10 @@ using System.Collections.Generic;
 using System.Text.Json;
 using UnityEngine;
 using Xunit;
+using static Check;
 
 public class RuleTests
 {
-	static string Errors (Action act) {
-		TextWriter old = Console.Error;
-		StringWriter sw = new StringWriter();
-		Console.SetError(sw);
-		try { act(); } finally { Console.SetError(old); }
-		return sw.ToString();
-	}
-
-	static void Near (Vector3 expected, Vector3 actual) {
-		Assert.True(Vector3.Distance(expected, actual) < 1e-3f, "expected " + expected + ", got " + actual);
-	}
 
 	static void Frames (int n) {
 		for (int i = 0; i < n; i++) Engine.Frame();

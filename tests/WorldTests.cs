@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Check;
 
 public class WorldTests
 {
-	static void Near (Vector3 expected, Vector3 actual) {
-		Assert.True(Vector3.Distance(expected, actual) < 1e-3f, "expected " + expected + ", got " + actual);
-	}
 
 	static void Frames (int n) {
 		for (int i = 0; i < n; i++) Engine.Frame();

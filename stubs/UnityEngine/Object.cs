@@ -247,8 +247,6 @@ namespace UnityEngine
 			if (Engine.Step(co)) Engine.coroutines.Add(co);
 			return co;
 		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Transform : Component, IEnumerable
