@@ -64,7 +64,6 @@ namespace UnityEngine
 		internal List<Component> components = new List<Component>();
 		internal bool active = true;
 		internal bool inScene;
-		internal int order;
 		Transform trans;
 
 		public GameObject() : this("New Game Object") { }

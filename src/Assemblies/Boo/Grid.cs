@@ -23,16 +23,14 @@ namespace IxdeVia
 		{
 			Resize(0, 0, default(T));
 		}
-		// keeps the values that still fit, fills the new cells
 		public virtual void Resize(int rows, int cols, T fill)
 		{
-			T[,] newCells = new T[rows, cols];
+			cells = new T[rows, cols];
 			for (int i = 0; i < rows; i++)
 			{
 				for (int j = 0; j < cols; j++)
-					newCells[i, j] = (i < numRows && j < numCols) ? cells[i, j] : fill;
+					cells[i, j] = fill;
 			}
-			cells = newCells;
 			numRows = rows;
 			numCols = cols;
 		}
