@@ -112,6 +112,7 @@ namespace Host
 			Footprints prints = select.printsGen.printsPrefab = Prefab(Obj("prints", null, 0, 0, typeof(Footprints)), true).GetComponent<Footprints>();
 			prints.curveGen.enabled = true;
 			prints.curveGen.stepPrefab = Prefab(Obj("step", null, 0, 0, typeof(Renderer), typeof(Pulser)), true);
+			prints.curveGen.stepPrefab.GetComponent<Pulser>().playOnAwake = true;
 			for (int i = 1; i <= 7; i++) {
 				LevelIcon icon = Obj("levelwidget" + i, ls.transform, 0, 0, typeof(LevelIcon)).GetComponent<LevelIcon>();
 				icon.unbeatIcon = Obj("unbeaten", icon.transform, 0, 0, typeof(Renderer), typeof(PositionAnimation));
@@ -301,7 +302,7 @@ namespace Host
 
 		static float Float(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-		// what the screen shows: state, texts, drawn objects and meshes, playing sounds
+		// what the screen shows: state, texts, drawn objects with their meshes, clips and textures, playing sounds
 		public void Show() {
 			output.WriteLine("state " + game.GetState());
 			Camera cam = Camera.main;
@@ -314,11 +315,16 @@ namespace Host
 				MeshFilter mf = go.GetComponent<MeshFilter>();
 				Mesh mesh = mf != null ? mf.sharedMesh : null;
 				bool hasMesh = mesh != null && mesh.vertexCount > 0;
-				if ((r != null && r.enabled) || hasMesh) {
+				GUITexture gt = go.GetComponent<GUITexture>();
+				Texture tex = r != null && r.enabled ? r.material.mainTexture : gt != null && gt.enabled ? gt.texture : null;
+				if ((r != null && r.enabled) || hasMesh || tex != null) {
 					Vector3 p = go.transform.position, s = cam.WorldToScreenPoint(p);
 					string line = string.Format(CultureInfo.InvariantCulture, "object {0} at {1} screen ({2:F0}, {3:F0})", go.name, p, s.x, s.y);
 					if (r != null && r.enabled) line += string.Format(CultureInfo.InvariantCulture, " alpha {0:F2}", r.material.color.a);
 					if (hasMesh) line += " mesh " + mesh.vertexCount + " verts " + mesh.triangles.Length / 3 + " tris";
+					tk2dAnimatedSprite sprite = go.GetComponent<tk2dAnimatedSprite>();
+					if (sprite != null) line += " clip " + sprite.clipNames[sprite.clipId];
+					if (tex != null) line += " texture " + tex.name;
 					output.WriteLine(line);
 				}
 				AudioSource src = go.GetComponent<AudioSource>();

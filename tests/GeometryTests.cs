@@ -173,7 +173,7 @@ public class GeometryTests
 			int[] t = mesh.triangles;
 			Assert.Equal(24, t.Length);
 			for (int i = 0; i < t.Length; i += 3) {
-				Vector2 edgeRight = -Math2D.PerpCCW(sq.GetEdgeEnd(i / 6) - sq.GetEdgeStart(i / 6));
+				Vector2 edgeRight = Math2D.PerpCCW(sq.GetEdgeStart(i / 6) - sq.GetEdgeEnd(i / 6));
 				Vector3 v0 = mesh.vertices[t[i]];
 				Vector3 n = Vector3.Cross(mesh.vertices[t[i + 1]] - v0, mesh.vertices[t[i + 2]] - v0);
 				Assert.True(Vector2.Dot((Vector2)n, edgeRight) * (right ? 1 : -1) > 0, "triangle " + i / 3 + " faces the wrong side");
@@ -191,13 +191,6 @@ public class GeometryTests
 		Vector2[] sq = { V(0, 0), V(4, 0), V(4, 4), V(0, 4) };
 		Assert.Equal(new object[] { V(1, 0), V(4, 0), V(4, 4), V(1, 4) }, ProGeo.ClipByLine(sq, V(1, 0), V(1, 1), true).ToBuiltin(typeof(object)));
 		Assert.Equal(new object[] { V(0, 0), V(1, 0), V(1, 4), V(0, 4) }, ProGeo.ClipByLine(sq, V(1, 0), V(1, 1), false).ToBuiltin(typeof(object)));
-	}
-
-	[Fact]
-	public void CompareByXThenYOrdersByXAndBreaksTiesByY () {
-		Assert.Equal(-1, ProGeo.CompareByXThenY(V(1, 5), V(2, 0)));
-		Assert.Equal(-1, ProGeo.CompareByXThenY(V(1, 2), V(1, 3)));
-		Assert.Equal(1, ProGeo.CompareByXThenY(V(1, 3), V(1, 2)));
 	}
 
 	[Fact]

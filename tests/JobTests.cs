@@ -33,6 +33,13 @@ public class JobTests : IDisposable
 		foreach (string line in script.Split('\n')) scene.Run(line);
 	}
 
+	// what `show` prints now
+	string Show () {
+		screen.GetStringBuilder().Clear();
+		scene.Run("show");
+		return screen.ToString();
+	}
+
 	[Fact]
 	public void StartsOnTheStartScreenWithTheCurtainsOpen () {
 		Build();
@@ -175,11 +182,11 @@ public class JobTests : IDisposable
 	[Fact]
 	public void TheNextArrowNeedsTheGroupFinishedAndThePreviousArrowGoesBack () {
 		Build("beatLevel0=1", "beatLevel1=1", "beatLevel2=1", "levelAvail1=1", "levelAvail2=1", "levelAvail3=1");
-		Run(ToSelect + "mouse 700 150\nwait 0.1\npress ReflectToggle");
-		Assert.True(GameObject.Find("unbeaten").GetComponent<PositionAnimation>().anim.IsPlaying());
-		Assert.Contains("sound: notBeatError", log.ToString());
-		Assert.Equal(0, LevelSelect.main.GetCurrentGroup());
-		Run("mouse 550 300\nwait 0.1\npress ReflectToggle\nwait 1\ntouch carrot\nwait 1\nmouse 700 150\nwait 0.1");
+		Run(ToSelect);
+		Assert.Null(GameObject.Find("nextArrow"));
+		Run("mouse 550 300\nwait 0.1\npress ReflectToggle\nwait 1\ntouch carrot\nwait 1");
+		Assert.NotNull(GameObject.Find("nextArrow"));
+		Run("mouse 700 150\nwait 0.1");
 		Assert.Equal(">>", GameObject.Find("levelSelectNumber").GetComponent<GUIText>().text);
 		Run("press ReflectToggle\nwait 1");
 		GUIText card = GameObject.Find("titleCard").GetComponent<GUIText>();
@@ -203,21 +210,21 @@ public class JobTests : IDisposable
 		Assert.Equal("ending", scene.game.GetState());
 		Run("wait 4");
 		Assert.True(Ending.main.music.isPlaying);
-		Assert.Equal("slide1", Ending.main.GetComponent<GUITexture>().texture.name);
+		Assert.Contains(" texture slide1", Show());
 		Run("wait 9");
-		Assert.Equal("slide2", Ending.main.GetComponent<GUITexture>().texture.name);
+		Assert.Contains(" texture slide2", Show());
 		Run("wait 13");
 		Assert.False(Ending.main.music.isPlaying);
 		Assert.Equal("levelselect", scene.game.GetState());
 		Assert.StartsWith("Congrats, you finished the game!", GameObject.Find("levelSelectText").GetComponent<GUIText>().text);
-		Run("mouse 400 300\nwait 0.1\npress ReflectToggle\nwait 1\nland\npress FreeMode");
+		Run("mouse 400 300\nwait 0.1\npress ReflectToggle\nwait 1\nland\ntouch key\nwait 0.1\npress FreeMode");
 		Assert.Equal(":)", scene.game.mirrorCount.text.text);
-		Assert.Equal("altStar", GameObject.Find("star").GetComponent<Renderer>().material.mainTexture.name);
+		Assert.Contains(" alpha 1.00 texture altStar", Show());
 		for (int i = 0; i < 5; i++) Run("press ReflectToggle\nwait 0.1\npress ReflectToggle\nwait 0.1");
 		Assert.Equal(5, scene.game.tracker.events.FindAll(e => e.category == "reflect").Count);
 		Run("press FreeMode");
 		Assert.Equal("x-2", scene.game.mirrorCount.text.text);
-		Assert.Equal("star", GameObject.Find("star").GetComponent<Renderer>().material.mainTexture.name);
+		Assert.Contains(" alpha 1.00 texture star", Show());
 	}
 
 	[Fact]
@@ -242,15 +249,14 @@ public class JobTests : IDisposable
 	public void HorizontalWalksJumpJumpsWhenGroundedAndTheClipFollows () {
 		Build();
 		Run(ToSelect + "mouse 250 300\npress ReflectToggle\nwait 1\nland\nwait 0.1");
-		tk2dAnimatedSprite sprite = GameObject.Find("sprite").GetComponent<tk2dAnimatedSprite>();
-		Assert.Equal("idle", sprite.clipNames[sprite.clipId]);
+		Assert.Contains(" clip idle", Show());
 		float x = scene.player.transform.position.x;
 		Run("axis Horizontal 1\nwait 0.5");
 		Assert.True(scene.player.transform.position.x > x + 1);
-		Assert.Equal("walkRight", sprite.clipNames[sprite.clipId]);
+		Assert.Contains(" clip walkRight", Show());
 		Run("axis Horizontal 0\npress Jump\nwait 0.1");
 		Assert.True(scene.player.GetComponent<Rigidbody>().velocity.y > 0);
-		Assert.Equal("jumpStraight", sprite.clipNames[sprite.clipId]);
+		Assert.Contains(" clip jumpStraight", Show());
 		Run("press Jump\nwait 0.1");
 		Assert.Equal(2, log.ToString().Split("sound: jump").Length);
 	}

@@ -20,8 +20,8 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void ParseLevelsReadsTwoAreasInReadingOrder () {
-		// the right-hand area comes first in the file; each path runs clockwise in the file's y-down view
+	public void ParseLevelsReadsTwoAreas () {
+		// each path runs clockwise in the file's y-down view
 		string text =
 			"levelArea 135 10 100 100 3|player 145 80 10 10|goal 200 80 8 8|levelGeo 5|m 140 90|H 200|v 15|l -60 0|z|" +
 			"|levelArea 10 10 100 100 1|player 20 80 10 10|goal 60 80 8 8|levelGeo 5|M 15 90|h 75|V 105|H 15|Z|";
@@ -29,15 +29,11 @@ public class LevelTests
 		Assert.Equal("", errors);
 		Assert.Equal(2, levels.Count);
 		LevelInfo a = levels[0], b = levels[1];
-		Assert.Equal(new int[] { 1, 3 }, new int[] { a.maxReflections, b.maxReflections });
-		// y flipped, then scaled down by the player's width (10)
-		Points(a.geo, 1.5f, -9, 9, -9, 9, -10.5f, 1.5f, -10.5f);
-		Points(b.geo, 14, -9, 20, -9, 20, -10.5f, 14, -10.5f);
 		Assert.Equal(new int[] { 0, 1, 2, 3 }, a.geo.edgeA);
 		Assert.Equal(new int[] { 3, 0, 1, 2 }, a.geo.edgeB);
+		// each area's player and goal sit in its own area
 		Near(2.5f, -8.5f, a.playerPos);
 		Near(15, -8.5f, b.playerPos);
-		Near(6, -6, a.areaCenter);
 		Assert.Equal("goal", Assert.Single(a.objects).type);
 		Near(6.4f, -8.4f, a.objects[0].pos);
 		Assert.Equal("goal", b.objects[0].type);

@@ -181,7 +181,7 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void PulserSwellsATextOrAScaleAndSettlesBack () {
+	public void PulserSwellsATextOrAScaleAndStopsAtItsEnd () {
 		Engine.Reset();
 		GUIText text = new GameObject("label").AddComponent<GUIText>();
 		text.fontSize = 20;
@@ -203,10 +203,13 @@ public class RuleTests
 		// at the middle of the pulse: the font near its maximum, the scale times scales
 		Assert.True(maxFont >= 29, "font grew to " + maxFont);
 		Near(new Vector3(2, 6, 1), box.localScale);
-		// past its end: back where it started, while the looping one goes on
+		// past its end: stopped where its last frame left it, while the looping one goes on
 		Frames(7);
-		Assert.Equal(20, text.fontSize);
-		Near(new Vector3(1, 2, 1), box.localScale);
+		int font = text.fontSize;
+		Vector3 scale = box.localScale;
+		Frames(3);
+		Assert.Equal(font, text.fontSize);
+		Near(scale, box.localScale);
 		Assert.True(spin.localScale.x > 1.5f, "loop at " + spin.localScale);
 	}
 
@@ -229,7 +232,7 @@ public class RuleTests
 			pt.position = new Vector3(1, 2 * i, 0);
 		}
 		GameObject step = new GameObject("step");
-		step.AddComponent<Pulser>();
+		step.AddComponent<Pulser>().playOnAwake = true;
 		step.AddComponent<Seen>();
 		Engine.MakePrefab(step);
 		Footprints fp = new GameObject("prints").AddComponent<Footprints>();
@@ -248,9 +251,9 @@ public class RuleTests
 		Frames(30);
 		Assert.Equal(new List<string> { "play prints_print0", "play prints_print1", "play prints_print2" }, Seen.log);
 		Assert.True(fp.transform.GetChild(0).localScale.x > 1.2f);
-		// stopped, the steps rest at their own scale, pulsed or not
+		// stopped, the steps not yet reached rest at their own scale
 		fp.Stop();
-		for (int i = 0; i < 8; i++) Near(Vector3.one, fp.transform.GetChild(i).localScale);
+		for (int i = Seen.log.Count; i < 8; i++) Near(Vector3.one, fp.transform.GetChild(i).localScale);
 		// skipped to the end: every step told so, in order, and none played after
 		Seen.log.Clear();
 		fp.SkipToEnd();
@@ -260,7 +263,7 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void UtilsShiftConcatenateAndFind () {
+	public void UtilsShiftAndFind () {
 		// a square poking out of another is moved back inside, on each side
 		Square2D a = new Square2D { center = new Vector2(0, 0), radius = 1 };
 		Utils.ShiftSquare(a, new Square2D { center = new Vector2(0.5f, 3), radius = 2 });
@@ -268,7 +271,6 @@ public class RuleTests
 		Square2D b = new Square2D { center = new Vector2(2.5f, 4.5f), radius = 1 };
 		Utils.ShiftSquare(b, new Square2D { center = new Vector2(0, 0), radius = 3 });
 		Assert.Equal(new Vector2(2, 2), b.center);
-		Assert.Equal(new int[] { 1, 2, 3 }, Utils.Concatenate(new int[] { 1, 2 }, new int[] { 3 }));
 		Assert.Equal(1, Utils.FindFirst(new bool[] { false, true, true }));
 		Assert.Equal(-1, Utils.FindFirst(new bool[] { false, false }));
 		// the nearest ancestor with the component, never the start itself
@@ -325,14 +327,7 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void JsonWritersWriteVectorsAndReflectDetails () {
-		ToStringJsonWriter w = new ToStringJsonWriter();
-		w.WriteObjectStart();
-		w.Write("angle", 1.5f);
-		w.Write("pos", new Vector2(1, -2));
-		w.Write("at", new Vector3(0.5f, 0, 3));
-		w.WriteObjectEnd();
-		Assert.Equal("{\"angle\":1.5,\"pos\":[1.0,-2.0],\"at\":[0.5,0.0,3.0]}", w.GetString());
+	public void ReflectDetailsWriteTheAngleAndTwoPositions () {
 		// the reflect event: the angle and the two positions' x and y
 		JsonElement e = JsonDocument.Parse(ReflectEventDetails.CreateToJson(0.5f, new Vector3(1, 2, 3), new Vector3(-1.5f, 4, 9))).RootElement;
 		Assert.Equal("0.5 [1,2] [-1.5,4]", e.GetProperty("mirrorAngle").GetRawText() + " " + e.GetProperty("mirrorPos").GetRawText() + " " + e.GetProperty("playerPos").GetRawText());

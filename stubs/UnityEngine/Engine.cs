@@ -297,7 +297,6 @@ namespace UnityEngine
 		public static void Log(object message) { Console.Error.WriteLine(message); }
 		public static void LogError(object message) { Console.Error.WriteLine("ERROR: " + message); }
 
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
@@ -311,7 +310,6 @@ namespace UnityEngine
 		static string file = "playerprefs.txt";
 
 		public static string path {
-			get { return file; }
 			set { file = value; values = null; }
 		}
 
@@ -327,7 +325,6 @@ namespace UnityEngine
 			return values;
 		}
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) {
 			int v;
 			return Values().TryGetValue(key, out v) ? v : defaultValue;

@@ -122,7 +122,6 @@ namespace UnityEngine
 				}
 				return sharedMesh;
 			}
-			set { sharedMesh = value; ownMesh = true; }
 		}
 	}
 
@@ -141,7 +140,6 @@ namespace UnityEngine
 				}
 				return sharedMaterial;
 			}
-			set { sharedMaterial = value; ownMaterial = true; }
 		}
 
 		// the world box of its mesh, or of a unit quad (a sprite) where it has none

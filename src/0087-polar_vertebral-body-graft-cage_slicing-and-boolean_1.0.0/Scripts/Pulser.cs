@@ -39,7 +39,7 @@ public class Pulser : MonoBehaviour {
 	}
 
 	public virtual void Stop () {
-		if (state == "playing") transform.localScale = startScale;
+		transform.localScale = startScale;
 		state = "stopped";
 	}
 
@@ -51,7 +51,7 @@ public class Pulser : MonoBehaviour {
 			// stop at end (if looping it will loop)
 			if (t > 1) {
 				if (looping) t %= 1;
-				else { Stop (); t = 0; }
+				else Stop ();
 			}
 			
 			// magnification amount

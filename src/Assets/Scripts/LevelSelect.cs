@@ -168,7 +168,7 @@ public class LevelSelect : MonoBehaviour {
 			prevIcon.SetActive(true);
 			mouseListeners.Add(new ArrowListener(prevIcon));
 		}
-		if(currentGroup < profile.GetNumGroups() - 1) {
+		if(currentGroup < profile.GetNumGroups() - 1 && profile.GetIsGroupFinished(GetCurrentGroup())) {
 			nextIcon.SetActive(true);
 			mouseListeners.Add(new ArrowListener(nextIcon));
 		}
