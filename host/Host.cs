@@ -315,12 +315,13 @@ namespace Host
 				MeshFilter mf = go.GetComponent<MeshFilter>();
 				Mesh mesh = mf != null ? mf.sharedMesh : null;
 				bool hasMesh = mesh != null && mesh.vertexCount > 0;
+				bool drawn = r != null && r.enabled;
 				GUITexture gt = go.GetComponent<GUITexture>();
-				Texture tex = r != null && r.enabled ? r.material.mainTexture : gt != null && gt.enabled ? gt.texture : null;
-				if ((r != null && r.enabled) || hasMesh || tex != null) {
+				Texture tex = drawn ? r.material.mainTexture : gt != null && gt.enabled ? gt.texture : null;
+				if (drawn || hasMesh || tex != null) {
 					Vector3 p = go.transform.position, s = cam.WorldToScreenPoint(p);
 					string line = string.Format(CultureInfo.InvariantCulture, "object {0} at {1} screen ({2:F0}, {3:F0})", go.name, p, s.x, s.y);
-					if (r != null && r.enabled) line += string.Format(CultureInfo.InvariantCulture, " alpha {0:F2}", r.material.color.a);
+					if (drawn) line += string.Format(CultureInfo.InvariantCulture, " alpha {0:F2}", r.material.color.a);
 					if (hasMesh) line += " mesh " + mesh.vertexCount + " verts " + mesh.triangles.Length / 3 + " tris";
 					tk2dAnimatedSprite sprite = go.GetComponent<tk2dAnimatedSprite>();
 					if (sprite != null) line += " clip " + sprite.clipNames[sprite.clipId];

@@ -1,4 +1,4 @@
-// What the test files share: the engine's log captured around a call, and near-equal positions.
+// What the test files share: the engine's log captured around a call, frames run, and near-equal positions.
 using System;
 using System.IO;
 using UnityEngine;
@@ -13,6 +13,10 @@ public static class Check
 		Console.SetError(sw);
 		try { act(); } finally { Console.SetError(old); }
 		return sw.ToString();
+	}
+
+	public static void Frames (int n) {
+		for (int i = 0; i < n; i++) Engine.Frame();
 	}
 
 	public static void Near (Vector3 expected, Vector3 actual) {

@@ -8,11 +8,6 @@ using static Check;
 
 public class RuleTests
 {
-
-	static void Frames (int n) {
-		for (int i = 0; i < n; i++) Engine.Frame();
-	}
-
 	[Fact]
 	public void ProfileUnlocksInsideGroupsAndAtAFinishedGroupsEnd () {
 		Engine.Reset();

@@ -6,11 +6,6 @@ using static Check;
 
 public class WorldTests
 {
-
-	static void Frames (int n) {
-		for (int i = 0; i < n; i++) Engine.Frame();
-	}
-
 	// a box in world or screen space that logs the mouse's comings and goings
 	class Box : MouseEventManager.Listener
 	{
