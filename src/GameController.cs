@@ -633,6 +633,7 @@ public class GameController : MonoBehaviour {
 	
 		
 	public virtual void Update() {
+		rotationSounds.Update(Time.deltaTime);
 		if(Input.GetButtonDown("MuteMusic")) {
 			GetComponent<Connectable>().TriggerEvent("OnToggleMuteMusic");
 		}

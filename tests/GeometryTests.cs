@@ -139,6 +139,12 @@ public class GeometryTests
 		foreach (float a in TriAreas(buf.vertices, buf.triangles))
 			sum += a;
 		Assert.Equal(-16, sum, 3);
+		// the same loop as a sub-range of a longer array
+		Vector3[] loop = buf.vertices;
+		buf.Allocate(8, 8);
+		ProGeo.Stroke2D(new Vector2[] { V(9, 9), V(0, 0), V(4, 0), V(4, 4), V(0, 4) }, new float[] { 1, 0, 0.25f, 0.5f, 0.75f }, 1, 4, true, 1, buf, 0, 0);
+		Assert.Equal(loop, buf.vertices);
+		Assert.Equal(V(1, 0.5f), buf.uv[5]);
 		// an open line after 2 vertices and 1 triangle already used: square end caps, a mitred bend
 		buf.Allocate(8, 5);
 		ProGeo.Stroke2D(new Vector2[] { V(0, 0), V(2, 0), V(2, 2) }, new float[] { 0, 1, 2 }, 0, 2, false, 1, buf, 2, 1);
@@ -170,6 +176,8 @@ public class GeometryTests
 			ProGeo.BuildBeltMesh(sq, -10, 10, right, mesh);
 			Assert.Equal(new Vector3(4, 0, -10), mesh.vertices[2]);
 			Assert.Equal(new Vector3(4, 0, 10), mesh.vertices[3]);
+			// the corner's normal points out of the square, or into it
+			Assert.True(Vector3.Dot(mesh.normals[0], new Vector3(-1, -1, 0)) * (right ? 1 : -1) > 0.9f, "normal " + mesh.normals[0]);
 			int[] t = mesh.triangles;
 			Assert.Equal(24, t.Length);
 			for (int i = 0; i < t.Length; i += 3) {

@@ -198,8 +198,10 @@ public class RuleTests
 		// at the middle of the pulse: the font near its maximum, the scale times scales
 		Assert.True(maxFont >= 29, "font grew to " + maxFont);
 		Near(new Vector3(2, 6, 1), box.localScale);
-		// past its end: stopped where its last frame left it, while the looping one goes on
+		// past its end: stopped at its start size, while the looping one goes on
 		Frames(7);
+		Assert.Equal(20, text.fontSize);
+		Near(new Vector3(1, 2, 1), box.localScale);
 		int font = text.fontSize;
 		Vector3 scale = box.localScale;
 		Frames(3);
@@ -255,6 +257,13 @@ public class RuleTests
 		Frames(100);
 		Assert.Equal(8, Seen.log.Count);
 		for (int i = 0; i < 8; i++) Assert.Equal("end prints_print" + i, Seen.log[i]);
+		// with no curve generation and no curve, it plays the steps it already has
+		Seen.log.Clear();
+		Footprints own = new GameObject("own").AddComponent<Footprints>();
+		new GameObject("mark").AddComponent<Seen>().transform.parent = own.transform;
+		own.Play();
+		Frames(5);
+		Assert.Equal(new List<string> { "play mark" }, Seen.log);
 	}
 
 	[Fact]

@@ -40,6 +40,7 @@ public class Pulser : MonoBehaviour {
 
 	public virtual void Stop () {
 		transform.localScale = startScale;
+		if (GetComponent("GUIText")) (GetComponent("GUIText") as GUIText).fontSize = (int)startFontSize;
 		state = "stopped";
 	}
 
@@ -51,7 +52,7 @@ public class Pulser : MonoBehaviour {
 			// stop at end (if looping it will loop)
 			if (t > 1) {
 				if (looping) t %= 1;
-				else Stop ();
+				else { Stop (); return; }
 			}
 			
 			// magnification amount

@@ -38,7 +38,7 @@ public class Footprints : MonoBehaviour {
 
 	void CreateStepsIdem()
 	{
-		if(state != "uninit") return;
+		if(state != "uninit" || !curveGen.enabled) return;
 		float totalSteps = Mathf.Floor(curveGen.curve.GetTotalLength()/curveGen.stepDistance);
 		if(curveGen.enabled && totalSteps > 0)
 		{

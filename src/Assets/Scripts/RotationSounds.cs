@@ -47,4 +47,10 @@ public class RotationSounds {
 		}
 	}
 
+	public virtual void Update(float dt)
+	{
+		foreach(FadeableSource s in sources)
+			s.Update(dt);
+	}
+
 } // RotationSounds

@@ -49,9 +49,9 @@ public class ProGeo : MonoBehaviour {
 		int start = isLoop ? firstCtrl : firstCtrl+1;
 		int end = isLoop ? (lastCtrl+1) : lastCtrl;
 		for (int i = start; i<end; i++) {
-			var prevPt = ctrlPts[(numCtrlPts + i-1) % numCtrlPts];
-			var currPt = ctrlPts[i                          % numCtrlPts];
-			var nextPt2 = ctrlPts[(i+1)                     % numCtrlPts];
+			var prevPt = ctrlPts[firstCtrl + (numCtrlPts + i-firstCtrl-1) % numCtrlPts];
+			var currPt = ctrlPts[i];
+			var nextPt2 = ctrlPts[firstCtrl + (i-firstCtrl+1)              % numCtrlPts];
 
 			lineVec = currPt - prevPt;
 			var nextLineVec = nextPt2 - currPt;
@@ -65,10 +65,10 @@ public class ProGeo : MonoBehaviour {
 			if (cosHalfAngle >= 0.0000001f) {
 				w = halfW / cosHalfAngle;
 			}
-			var vertId = firstVert + 2*i + 0;
+			var vertId = firstVert + 2*(i-firstCtrl) + 0;
 			mesh.vertices[vertId] = currPt + n*w;
 			mesh.vertices[vertId+1] = currPt - n*w;
-			var v = ctrlPtTexVs[i % numCtrlPts];
+			var v = ctrlPtTexVs[i];
 			mesh.uv[vertId] = new Vector2(0.0f, v);
 			mesh.uv[vertId+1] = new Vector2(1.0f, v);
 		}
@@ -542,9 +542,9 @@ public class ProGeo : MonoBehaviour {
 
 		mesh.triangles = null;
 		mesh.vertices = beltVerts;
-		mesh.RecalculateNormals();
 		mesh.uv = new Vector2[2*count];
 
 		mesh.triangles = beltTris;
+		mesh.RecalculateNormals();
 	}
 }
