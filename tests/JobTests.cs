@@ -100,8 +100,9 @@ public class JobTests : IDisposable
 		Run("scroll 1\nwait 0.5");
 		Assert.Equal(Mathf.PI / 2, scene.game.GetMirrorAngle(), 4);
 		// each turn's sound fades the last one out
-		Assert.Contains(": rotate0 volume 1.00", Show());
-		Assert.DoesNotContain(": rotate7", Show());
+		string shown = Show();
+		Assert.Contains(": rotate0 volume 1.00", shown);
+		Assert.DoesNotContain(": rotate7", shown);
 		Run("press Cancel\nwait 0.2");
 		Assert.False(scene.game.GetIsReflecting());
 		Assert.Equal(tris, poly.triangles.Length);

@@ -202,11 +202,9 @@ public class RuleTests
 		Frames(7);
 		Assert.Equal(20, text.fontSize);
 		Near(new Vector3(1, 2, 1), box.localScale);
-		int font = text.fontSize;
-		Vector3 scale = box.localScale;
 		Frames(3);
-		Assert.Equal(font, text.fontSize);
-		Near(scale, box.localScale);
+		Assert.Equal(20, text.fontSize);
+		Near(new Vector3(1, 2, 1), box.localScale);
 		Assert.True(spin.localScale.x > 1.5f, "loop at " + spin.localScale);
 	}
 
