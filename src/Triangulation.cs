@@ -75,9 +75,9 @@ public class Mesh2D
 		i = 0;
 		while (i < numPts)
 		{
-			Vector2 lTop = pts[i] - l0;
-			Vector2 lTopDir = lTop.normalized;
-			float dotProd = Vector2.Dot(lTopDir, lineNorm);
+			Vector2 lToP = pts[i] - l0;
+			Vector2 lToPDir = lToP.normalized;
+			float dotProd = Vector2.Dot(lToPDir, lineNorm);
 			if (Mathf.Abs(dotProd) < 0.0001f)
 			{
 				pointIsKept[i] = false;
@@ -608,7 +608,7 @@ public class MonotoneDecomposition
 		int currPrev = vert2prevEdge[currVid];
 		int currNext = vert2nextEdge[currVid];
 		int edgeAbove = -1;
-		int otherEid = -1;
+		int otherPid = -1;
 		int newTopId = -1;
 		if (v == VertType.START)
 		{
@@ -699,11 +699,11 @@ public class MonotoneDecomposition
 						Utils.Assert(edgePieceId[currNext] != -1);
 						Utils.Assert(edgePieceId[currPrev] != edgePieceId[currNext]);
 						Utils.Assert(GetHelper(currPrev) == null);
-						otherEid = AddDiagonalIfMergeHelper(currNext, currVid, true);
+						otherPid = AddDiagonalIfMergeHelper(currNext, currVid, true);
 						DeactivateEdge(currNext);
-						if (otherEid == -1)
+						if (otherPid == -1)
 						{
-							otherEid = edgePieceId[currNext];
+							otherPid = edgePieceId[currNext];
 						}
 						edgeAbove = FindEdgeAbove(poly.pts[currVid]);
 						newTopId = AddDiagonalIfMergeHelper(edgeAbove, currVid, false);
@@ -711,7 +711,7 @@ public class MonotoneDecomposition
 						{
 							newTopId = edgePieceId[currPrev];
 						}
-						SetHelper(edgeAbove, currVid, v, newTopId, otherEid);
+						SetHelper(edgeAbove, currVid, v, newTopId, otherPid);
 					}
 					else
 					{
@@ -720,14 +720,14 @@ public class MonotoneDecomposition
 							vert2type[currVid] = "T";
 							Utils.Assert(edgePieceId[currPrev] == -1);
 							Utils.Assert(edgePieceId[currNext] != -1);
-							otherEid = AddDiagonalIfMergeHelper(currNext, currVid, true);
+							otherPid = AddDiagonalIfMergeHelper(currNext, currVid, true);
 							DeactivateEdge(currNext);
-							if (otherEid == -1)
+							if (otherPid == -1)
 							{
-								otherEid = edgePieceId[currNext];
+								otherPid = edgePieceId[currNext];
 							}
-							edgePieceId[currPrev] = otherEid;
-							SetHelper(currPrev, currVid, v, otherEid, otherEid);
+							edgePieceId[currPrev] = otherPid;
+							SetHelper(currPrev, currVid, v, otherPid, otherPid);
 						}
 						else
 						{
@@ -739,13 +739,13 @@ public class MonotoneDecomposition
 								Utils.Assert(GetHelper(currPrev) == null);
 								Utils.Assert(GetHelper(currNext) == null);
 								edgeAbove = FindEdgeAbove(poly.pts[currVid]);
-								otherEid = AddDiagonalIfMergeHelper(edgeAbove, currVid, false);
-								if (otherEid == -1)
+								otherPid = AddDiagonalIfMergeHelper(edgeAbove, currVid, false);
+								if (otherPid == -1)
 								{
-									otherEid = edgePieceId[currPrev];
+									otherPid = edgePieceId[currPrev];
 								}
-								edgePieceId[currNext] = otherEid;
-								SetHelper(edgeAbove, currVid, v, otherEid, otherEid);
+								edgePieceId[currNext] = otherPid;
+								SetHelper(edgeAbove, currVid, v, otherPid, otherPid);
 							}
 						}
 					}

@@ -116,9 +116,9 @@ public class Footprints : MonoBehaviour {
 	
 	public virtual void Update () {
 		playback.Update();
-		float playbackSeconds = playback.GetFraction();
+		float playbackFraction = playback.GetFraction();
 		float childFrac = 1.0f*numTriggered/transform.childCount;
-		for(; numTriggered < transform.childCount && childFrac < playbackSeconds; childFrac = 1.0f*numTriggered/transform.childCount)
+		for(; numTriggered < transform.childCount && childFrac < playbackFraction; childFrac = 1.0f*numTriggered/transform.childCount)
 		{
 			int id = numTriggered; 
 			Transform child = transform.GetChild(id);

@@ -35,16 +35,16 @@ public class LevelInfo
     // change groupings of areas to be in reading order (based on the area center)
     public static int LevelOrderCompare(LevelInfo a, LevelInfo b)
     {
-        int ay = (int)(Mathf.Floor(a.origAreaCenter.x / levelAreaGridSize));
-        int ax = (int)(Mathf.Floor(a.origAreaCenter.y / levelAreaGridSize));
+        int ax = (int)(Mathf.Floor(a.origAreaCenter.x / levelAreaGridSize));
+        int ay = (int)(Mathf.Floor(a.origAreaCenter.y / levelAreaGridSize));
 
-        int by = (int)(Mathf.Floor(b.origAreaCenter.x / levelAreaGridSize));
-        int bx = (int)(Mathf.Floor(b.origAreaCenter.y / levelAreaGridSize));
+        int bx = (int)(Mathf.Floor(b.origAreaCenter.x / levelAreaGridSize));
+        int by = (int)(Mathf.Floor(b.origAreaCenter.y / levelAreaGridSize));
 
-        if (ax != bx)
-            return Mathf.RoundToInt(Mathf.Sign(bx - ax));
+        if (ay != by)
+            return Mathf.RoundToInt(Mathf.Sign(by - ay));
         else
-            return Mathf.RoundToInt(Mathf.Sign(ay - by));
+            return Mathf.RoundToInt(Mathf.Sign(ax - bx));
     }
 }
 

@@ -47,10 +47,10 @@ public class LevelSelect : MonoBehaviour {
 			string findName = "levelwidget" + (i+1).ToString("0");
 			Transform trn = transform.Find(findName);
 			if(trn == null) Debug.LogError("could not find " + findName);
-			GameObject removender = trn.gameObject;
-			if(removender != null && removender.GetComponent(typeof(LevelIcon)) != null) {
-				widgetPrefabs.Add(removender);
-				removender.SetActive(false);
+			GameObject widgetPrefab = trn.gameObject;
+			if(widgetPrefab != null && widgetPrefab.GetComponent(typeof(LevelIcon)) != null) {
+				widgetPrefabs.Add(widgetPrefab);
+				widgetPrefab.SetActive(false);
 			}
 		}
 	}
