@@ -1,5 +1,5 @@
 // Stand-in for UnityScript's runtime (UnityScript.Lang, not served by NuGet): the
-// dynamic Array of UnityScript, and the length extension on built-in arrays.
+// dynamic Array of UnityScript.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -42,13 +42,6 @@ namespace UnityScript.Lang
 
 		public virtual IEnumerator GetEnumerator () {
 			return items.GetEnumerator();
-		}
-	}
-
-	public static class Extensions
-	{
-		public static int get_length (System.Array a) {
-			return a.Length;
 		}
 	}
 }

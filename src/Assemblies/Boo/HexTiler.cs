@@ -8,7 +8,7 @@ public class HexTiler : UnityEngine.MonoBehaviour
 	private IxdeVia.Grid<UnityEngine.GameObject> tiles;
 	public HexTiler()
 	{
-		upRightOffset = new UnityEngine.Vector3(0.75f, 0.5f, ( float)0);
+		upRightOffset = new UnityEngine.Vector3(0.75f, 0.5f, 0);
 		initCols = 10;
 		initRows = 10;
 		tiles = new IxdeVia.Grid<UnityEngine.GameObject>();
@@ -16,13 +16,12 @@ public class HexTiler : UnityEngine.MonoBehaviour
 	private UnityEngine.Vector3 GetLocalOffset(int i, int j)
 	{
 		float y = upRightOffset.y * i;
-		float x = ((i % 2) != 0?upRightOffset.x:( float)0) + j * upRightOffset.x * 2;
-		return new UnityEngine.Vector3(x, y, ( float)0);
+		float x = ((i % 2) != 0?upRightOffset.x:0) + j * upRightOffset.x * 2;
+		return new UnityEngine.Vector3(x, y, 0);
 	}
 	public virtual UnityEngine.Vector3 GetGlobalPosition(int i, int j)
 	{
-		HexTiler self = this;
-		return transform.TransformPoint(self.GetLocalOffset(i, j));
+		return transform.TransformPoint(GetLocalOffset(i, j));
 	}
 	public virtual  IxdeVia.Grid<UnityEngine.GameObject> GetTiles()
 	{
@@ -64,23 +63,22 @@ public class HexTiler : UnityEngine.MonoBehaviour
 		for (int i = 0; i < tiles.numRows; i++)
 		{
 			for (int j = 0; j < tiles.numCols; j++)
-				UnityEngine.Object.Destroy(( UnityEngine.Object)tiles.Get(i, j));
+				UnityEngine.Object.Destroy(tiles.Get(i, j));
 		}
 		tiles.Clear();
 	}
 	public virtual void Reset(int numRows, int numCols)
 	{
-		HexTiler self = this;
 		Clear();
-		tiles.Resize(numRows, numCols, ( UnityEngine.GameObject)null);
+		tiles.Resize(numRows, numCols, null);
 		for (int i = 0; i < numRows; i++)
 		{
 			for (int j = 0; j < numCols; j++)
 			{
-				UnityEngine.GameObject tile = ( UnityEngine.GameObject)( object)UnityEngine.Object.Instantiate(( UnityEngine.Object)prefab, transform.position, prefab.transform.rotation);
+				UnityEngine.GameObject tile = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(prefab, transform.position, prefab.transform.rotation);
 				tile.transform.parent = transform;
 				tile.transform.localScale = prefab.transform.localScale;
-				tile.transform.localPosition = self.GetLocalOffset(i, j);
+				tile.transform.localPosition = GetLocalOffset(i, j);
 				tiles.Set(i, j, tile);
 			}
 		}

@@ -7,16 +7,16 @@ public class MyJsonWriter : LitJson.JsonWriter
 	public virtual void Write(UnityEngine.Vector3 v)
 	{
 		WriteArrayStart();
-		base.Write(( double)v.x);
-		base.Write(( double)v.y);
-		base.Write(( double)v.z);
+		base.Write(v.x);
+		base.Write(v.y);
+		base.Write(v.z);
 		WriteArrayEnd();
 	}
 	public virtual void Write(UnityEngine.Vector2 v)
 	{
 		WriteArrayStart();
-		base.Write(( double)v.x);
-		base.Write(( double)v.y);
+		base.Write(v.x);
+		base.Write(v.y);
 		WriteArrayEnd();
 	}
 	public virtual void Write(string prop, UnityEngine.Vector3 v)
@@ -32,7 +32,7 @@ public class MyJsonWriter : LitJson.JsonWriter
 	public virtual void Write(string prop, float v)
 	{
 		WritePropertyName(prop);
-		base.Write(( double)v);
+		base.Write(v);
 	}
 }
 [System.Serializable]

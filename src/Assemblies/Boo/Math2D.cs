@@ -20,7 +20,7 @@ public class Bounds2D
 	{
 		mins = new UnityEngine.Vector2(UnityEngine.Mathf.Infinity, UnityEngine.Mathf.Infinity);
 		maxs = new UnityEngine.Vector2(UnityEngine.Mathf.NegativeInfinity, UnityEngine.Mathf.NegativeInfinity);
-		for (int i = 0; i < UnityScript.Lang.Extensions.get_length(( System.Array)pts); i++)
+		for (int i = 0; i < pts.Length; i++)
 		{
 			mins = UnityEngine.Vector2.Min(mins, pts[i]);
 			maxs = UnityEngine.Vector2.Max(maxs, pts[i]);
@@ -28,7 +28,7 @@ public class Bounds2D
 	}
 	public virtual UnityEngine.Vector2 GetCenter()
 	{
-		return (float)0.5 * (mins + maxs);
+		return 0.5f * (mins + maxs);
 	}
 	public virtual bool Contains(UnityEngine.Vector2 p)
 	{
@@ -117,13 +117,12 @@ public class Math2D : UnityEngine.MonoBehaviour
 	}
 	public static float CCWAngle(UnityEngine.Vector2 anorm, UnityEngine.Vector2 bnorm)
 	{
-		float angle = UnityEngine.Mathf.Acos(UnityEngine.Mathf.Clamp(UnityEngine.Vector2.Dot(anorm, bnorm), ( float)(-1), ( float)1));
+		float angle = UnityEngine.Mathf.Acos(UnityEngine.Mathf.Clamp(UnityEngine.Vector2.Dot(anorm, bnorm), -1, 1));
 		UnityEngine.Vector2 anormPerp = PerpCCW(anorm);
 		float result;
-		if (!(UnityEngine.Vector2.Dot(anormPerp, bnorm) >= ( float)0))
+		if (!(UnityEngine.Vector2.Dot(anormPerp, bnorm) >= 0))
 		{
-			float angleNeg = ((float)6.2831855) - angle;
-			result = angleNeg;
+			result = 6.2831855f - angle;
 		}
 		else
 			result = angle;
@@ -150,10 +149,10 @@ public class Math2D : UnityEngine.MonoBehaviour
 			p = !(m1 == UnityEngine.Mathf.Infinity);
 		}
 		Utils.Assert(p, "Both lines are vertical! They never intersect!");
-		bool r = !(m0 == (( float)0));
+		bool r = !(m0 == 0);
 		if (!r)
 		{
-			r = !(m1 == (( float)0));
+			r = !(m1 == 0);
 		}
 		Utils.Assert(r, "Both lines are horizontal! They never intersect!");
 		UnityEngine.Vector2 intersect;
@@ -175,7 +174,7 @@ public class Math2D : UnityEngine.MonoBehaviour
 		float dx = e.x - s.x;
 		float dy = e.y - s.y;
 		UnityEngine.Vector2 result;
-		if (!(UnityEngine.Mathf.Abs(dx) >= ( float)1E-06))
+		if (!(UnityEngine.Mathf.Abs(dx) >= 1E-06f))
 			result = new UnityEngine.Vector2(UnityEngine.Mathf.Infinity, UnityEngine.Mathf.Infinity);
 		else
 		{
@@ -194,7 +193,7 @@ public class Math2D : UnityEngine.MonoBehaviour
 	public static bool IsRightOfLine(UnityEngine.Vector2 pt, UnityEngine.Vector2 a, UnityEngine.Vector2 b)
 	{
 		UnityEngine.Vector2 ba = b - a;
-		UnityEngine.Vector2 baRight = (( float)-1) * PerpCCW(ba);
+		UnityEngine.Vector2 baRight = -1 * PerpCCW(ba);
 		UnityEngine.Vector2 paDir = pt - a;
 		return UnityEngine.Vector2.Dot(paDir, baRight) > 0;
 	}

@@ -27,18 +27,18 @@ public class MouseEventManager
 	}
 	public virtual void Update()
 	{
-		if ((targets) == ( null))
+		if (targets == null)
 			return;
-		if ((( UnityEngine.Object)UnityEngine.Camera.main) == ( null))
+		if (UnityEngine.Camera.main == null)
 			return;
 		UnityEngine.Ray mouseRay = UnityEngine.Camera.main.ScreenPointToRay(UnityEngine.Input.mousePosition);
-		float t = ((float)( -mouseRay.origin.z)) / mouseRay.direction.z;
+		float t = -mouseRay.origin.z / mouseRay.direction.z;
 		UnityEngine.Vector3 mousePoint = mouseRay.origin + t * mouseRay.direction;
 		currTargetId = -1;
 		for (int i = 0; i < targets.Count; i++)
 		{
 			MouseEventManager.Listener target = targets[i];
-			if ((target) == ( null))
+			if (target == null)
 			{
 				continue;
 			}
@@ -55,11 +55,11 @@ public class MouseEventManager
 			currTarget = targets[currTargetId];
 		else
 			currTarget = null;
-		if (!((currTarget) == ( prevTarget)))
+		if (currTarget != prevTarget)
 		{
-			if (!((currTarget) == ( null)))
+			if (currTarget != null)
 				currTarget.OnMouseEnter();
-			if (!((prevTarget) == ( null)))
+			if (prevTarget != null)
 				prevTarget.OnMouseExit();
 			prevTarget = currTarget;
 		}
@@ -68,7 +68,7 @@ public class MouseEventManager
 	{
 		if (active)
 			return;
-		if (!((currTarget) == ( null)))
+		if (currTarget != null)
 			currTarget.OnMouseExit();
 		currTarget = null;
 		prevTarget = null;
@@ -86,11 +86,7 @@ public class MouseEventManager
 		public UnityEngine.Renderer renderer;
 		public RendererListener(object _renderer)
 		{
-			MouseEventManager.RendererListener self = this;
-			object coerced = _renderer;
-			if (!(_renderer is UnityEngine.Renderer))
-				coerced = Boo.Lang.Runtime.RuntimeServices.Coerce(coerced, typeof(UnityEngine.Renderer));
-			self.renderer = ( UnityEngine.Renderer)coerced;
+			renderer = (UnityEngine.Renderer)_renderer;
 		}
 		public virtual  string GetSpace()
 		{
@@ -98,7 +94,7 @@ public class MouseEventManager
 		}
 		public virtual UnityEngine.Bounds GetBounds()
 		{
-			return (!((renderer) != ( null))) ? default(UnityEngine.Bounds) : renderer.bounds;
+			return renderer == null ? default(UnityEngine.Bounds) : renderer.bounds;
 		}
 		public virtual void OnMouseEnter()
 		{
@@ -113,11 +109,7 @@ public class MouseEventManager
 		public UnityEngine.GUIText text;
 		public GUITextListener(object _text)
 		{
-			MouseEventManager.GUITextListener self = this;
-			object coerced = _text;
-			if (!(_text is UnityEngine.GUIText))
-				coerced = Boo.Lang.Runtime.RuntimeServices.Coerce(coerced, typeof(UnityEngine.GUIText));
-			self.text = ( UnityEngine.GUIText)coerced;
+			text = (UnityEngine.GUIText)_text;
 		}
 		public virtual  string GetSpace()
 		{
@@ -126,7 +118,7 @@ public class MouseEventManager
 		public virtual UnityEngine.Bounds GetBounds()
 		{
 			UnityEngine.Rect rect = text.GetScreenRect();
-			return new UnityEngine.Bounds {min= new UnityEngine.Vector3(rect.xMin, rect.yMin, ( float)(-1)),max= new UnityEngine.Vector3(rect.xMax, rect.yMax, ( float)1)};
+			return new UnityEngine.Bounds {min= new UnityEngine.Vector3(rect.xMin, rect.yMin, -1),max= new UnityEngine.Vector3(rect.xMax, rect.yMax, 1)};
 		}
 		public virtual void OnMouseEnter()
 		{

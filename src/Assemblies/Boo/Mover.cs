@@ -28,7 +28,7 @@ public class Mover : UnityEngine.MonoBehaviour
 	{
 		if (state == MoverState.TARGET)
 		{
-			float length = UnityEngine.Vector2.Distance(( UnityEngine.Vector2)goalPos, ( UnityEngine.Vector2)transform.position);
+			float length = UnityEngine.Vector2.Distance(goalPos, transform.position);
 			float distPerFrame = speed * UnityEngine.Time.deltaTime;
 			if (length > distPerFrame)
 			{

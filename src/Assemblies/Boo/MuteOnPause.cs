@@ -6,31 +6,31 @@ public class MuteOnPause : UnityEngine.MonoBehaviour
 	private bool isMuted;
 	public MuteOnPause()
 	{
-		prevVolume = ( float)1;
+		prevVolume = 1;
 	}
 	public virtual void Awake()
 	{
-		prevVolume = ((( UnityEngine.AudioSource)( object)GetComponent(typeof(UnityEngine.AudioSource)))).volume;
+		prevVolume = ((UnityEngine.AudioSource)GetComponent(typeof(UnityEngine.AudioSource))).volume;
 	}
 	public virtual void  Update()
 	{
 	}
 	public virtual void  OnApplicationFocus(bool focus)
 	{
-		UnityEngine.Debug.Log(( object)"OnAppFocus called");
+		UnityEngine.Debug.Log("OnAppFocus called");
 		if (focus && isMuted)
 		{
-			UnityEngine.Debug.Log(( object)"Restoring volume");
-			((( UnityEngine.AudioSource)( object)GetComponent(typeof(UnityEngine.AudioSource)))).volume = prevVolume;
+			UnityEngine.Debug.Log("Restoring volume");
+			((UnityEngine.AudioSource)GetComponent(typeof(UnityEngine.AudioSource))).volume = prevVolume;
 			isMuted = false;
 		}
 		else
 		if (!focus && !isMuted)
 		{
-			prevVolume = ((( UnityEngine.AudioSource)( object)GetComponent(typeof(UnityEngine.AudioSource)))).volume;
-			((( UnityEngine.AudioSource)( object)GetComponent(typeof(UnityEngine.AudioSource)))).volume = ( float)0;
+			prevVolume = ((UnityEngine.AudioSource)GetComponent(typeof(UnityEngine.AudioSource))).volume;
+			((UnityEngine.AudioSource)GetComponent(typeof(UnityEngine.AudioSource))).volume = 0;
 			isMuted = true;
-			UnityEngine.Debug.Log(( object)Boo.Lang.Runtime.RuntimeServices.op_Addition("Muting from volume = ", ( object)prevVolume));
+			UnityEngine.Debug.Log("Muting from volume = " + prevVolume);
 		}
 	}
 }

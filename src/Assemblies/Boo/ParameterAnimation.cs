@@ -11,18 +11,18 @@ public class ParameterAnimation
 	private string state;
 	public ParameterAnimation()
 	{
-		duration = ( float)1;
+		duration = 1;
 		tweening = "linear";
 		state = "idle";
 	}
 	public virtual float GetLinearFraction()
 	{
-		float rawFraction = (UnityEngine.Mathf.Max(( float)0, passed - delay)) / duration;
-		return (!looping)?UnityEngine.Mathf.Clamp(rawFraction, ( float)0, ( float)1):rawFraction % (( float)1);
+		float rawFraction = UnityEngine.Mathf.Max(0, passed - delay) / duration;
+		return (!looping)?UnityEngine.Mathf.Clamp(rawFraction, 0, 1):rawFraction % 1;
 	}
 	public virtual void SetLinearFraction(float value)
 	{
-		passed = UnityEngine.Mathf.Clamp(( float)value, ( float)0, ( float)1) * duration + delay;
+		passed = UnityEngine.Mathf.Clamp(value, 0, 1) * duration + delay;
 	}
 	public virtual float GetFraction()
 	{
@@ -30,9 +30,8 @@ public class ParameterAnimation
 		float linearFraction = GetLinearFraction();
 		if (tweening == "sincycle")
 		{
-			float sinInput = (( float)1 - linearFraction) * (( float)(-1.5707964)) + linearFraction * (( float)4.712389);
-			float sinFraction = UnityEngine.Mathf.Sin(sinInput) * (( float)0.5) + (( float)0.5);
-			result = sinFraction;
+			float sinInput = (1 - linearFraction) * -1.5707964f + linearFraction * 4.712389f;
+			result = UnityEngine.Mathf.Sin(sinInput) * 0.5f + 0.5f;
 		}
 		else
 			result = linearFraction;

@@ -11,8 +11,8 @@ public class PositionAnimation : UnityEngine.MonoBehaviour
 	public PositionAnimation()
 	{
 		anim = new ParameterAnimation();
-		decayPow = ( float)2;
-		numCycles = ( float)2;
+		decayPow = 2;
+		numCycles = 2;
 		doDecay = true;
 	}
 	public virtual void  Awake()
@@ -34,10 +34,10 @@ public class PositionAnimation : UnityEngine.MonoBehaviour
 	public virtual UnityEngine.Vector3 GetCurrentOffset()
 	{
 		float frac = anim.GetFraction();
-		float osc = UnityEngine.Mathf.Sin((( float)6.2831855) * numCycles * frac);
+		float osc = UnityEngine.Mathf.Sin(6.2831855f * numCycles * frac);
 		float decay = 1    - UnityEngine.Mathf.Pow(frac, decayPow);
 		if (!doDecay)
-			decay = ( float)1;
+			decay = 1;
 		return osc * offset * decay;
 	}
 	public virtual void  Update()

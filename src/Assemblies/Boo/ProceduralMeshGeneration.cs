@@ -17,7 +17,7 @@ public class MeshBuffer
 	}
 	public virtual void CopyToMesh(UnityEngine.Mesh to)
 	{
-		to.triangles = ( int[])null;
+		to.triangles = null;
 		to.vertices = vertices;
 		to.uv = uv;
 		to.normals = normals;
@@ -25,7 +25,7 @@ public class MeshBuffer
 	}
 	public virtual void SetAllNormals(UnityEngine.Vector3 n)
 	{
-		for (int i = 0; i < UnityScript.Lang.Extensions.get_length(( System.Array)normals); i++)
+		for (int i = 0; i < normals.Length; i++)
 			normals[i] = n;
 	}
 }

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Boo.Lang;
-
 public class CornerFlapWidget : MouseEventManager.RendererListener {
 	public GameObject onHover;
 	public GameObject flap;

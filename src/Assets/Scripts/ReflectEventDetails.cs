@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using System;
-using Boo.Lang;
 
 /**
 json object storing some details about reflect event

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Boo.Lang;
 using UnityScript.Lang;
 
 [System.Serializable]
