@@ -500,7 +500,7 @@ public class GameController : MonoBehaviour {
 		flapWidget.SetActive(false);
 		mouseMgr = new MouseEventManager();
 		mouseMgr.SetTargets(mouseListeners);
-		mouseListeners.Add((MouseEventManager.Listener)flapWidget);
+		mouseListeners.Add(flapWidget);
 		mouseMgr.SetActive(false);
 	}
 	

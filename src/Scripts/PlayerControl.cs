@@ -77,8 +77,6 @@ public class PlayerControl : MonoBehaviour {
 		float g = -1 * gravityMag;
 		float vel = Mathf.Sqrt(-2 * absJumpHeight * g);
 
-		Vector3 dv = Vector3.up * vel / Time.deltaTime;  // convert from velocity to accel
-
 		rigidbody.velocity += Vector3.up * vel;
 	}
 

@@ -9,7 +9,7 @@ public class SafeArea : MonoBehaviour {
 
 		if (p != null) {
 			Debug.Log("player fallout");
-			((GameController)controller).SendMessage("OnPlayerFallout");
+			controller.SendMessage("OnPlayerFallout");
 		}
 	}
 }

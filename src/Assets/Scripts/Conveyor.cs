@@ -17,7 +17,7 @@ public class Conveyor : MonoBehaviour {
 		capsule.center = new Vector3(0, 0, 0);
 		capsule.radius = radius;
 		Vector2 delta = p2 - p1;
-		float theta = (float)0, len = delta.magnitude;
+		float theta = 0, len = delta.magnitude;
 		if(Mathf.Abs(delta.x) < 1e-08f)
 			theta = Mathf.PI/2;
 		else if(Mathf.Abs(delta.y) < 1e-08f)

@@ -120,8 +120,7 @@ public class Footprints : MonoBehaviour {
 		float childFrac = 1.0f*numTriggered/transform.childCount;
 		for(; numTriggered < transform.childCount && childFrac < playbackFraction; childFrac = 1.0f*numTriggered/transform.childCount)
 		{
-			int id = numTriggered; 
-			Transform child = transform.GetChild(id);
+			Transform child = transform.GetChild(numTriggered);
 			if(isBroadcast)
 				child.BroadcastMessage(triggerMessage);
 			else

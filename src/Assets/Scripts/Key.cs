@@ -26,7 +26,7 @@ public class Key : MonoBehaviour
     {
         if (doPerFrameSphereCheck)
         {
-            SphereCollider sc = GetComponent<SphereCollider>() as SphereCollider;
+            SphereCollider sc = GetComponent<SphereCollider>();
             if (sc != null)
             {
                 Collider[] colliders = Physics.OverlapSphere(sc.center + transform.position, sc.radius);
@@ -39,7 +39,7 @@ public class Key : MonoBehaviour
             }
             else
             {
-                BoxCollider bc = GetComponent<BoxCollider>() as BoxCollider;
+                BoxCollider bc = GetComponent<BoxCollider>();
                 if (bc != null)
                 {
                     Collider[] colliders = Physics.OverlapSphere(bc.center + transform.position, 0.5f);

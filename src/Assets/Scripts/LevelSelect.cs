@@ -81,8 +81,6 @@ public class LevelSelect : MonoBehaviour {
 	}
 
 	public virtual void OnCurtainsClosed() {
-		LevelSelect self = this;
-
 		if (state == "cued" || state == "switchingGroups") {
 			DeinitObjects();
 			if (showTitleCard) {
@@ -90,7 +88,7 @@ public class LevelSelect : MonoBehaviour {
 				TitleCards.main.Show();
 			} else {
 				showTitleCard = true;
-				self.InitObjects();
+				InitObjects();
 				state = "shown";
 			}
 			
@@ -98,7 +96,7 @@ public class LevelSelect : MonoBehaviour {
 		} else if (state == "titlecard") {
 			TitleCards.main.Hide();
 
-			self.InitObjects();
+			InitObjects();
 			state = "shown";
 			FadeCurtains.main.Open();
 		} else if (state == "fadingToLevel") {

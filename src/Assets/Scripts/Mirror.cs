@@ -27,7 +27,7 @@ public class Mirror : MonoBehaviour {
 			if(timePassed < 1) transform.position = Vector2.Lerp(flyStartPos, flyTarget.position, Mathf.Pow(timePassed, 2));
 			else {
 				transform.position = flyTarget.position;
-				receiver.SendMessage("OnGetMirror", (Mirror)GetComponent(typeof(Mirror)));
+				receiver.SendMessage("OnGetMirror", GetComponent(typeof(Mirror)));
 				GameObject.Destroy(this.gameObject);
 			}
 		}
@@ -44,7 +44,7 @@ public class Mirror : MonoBehaviour {
 				if(tracker != null) {
 					var w = new ToStringJsonWriter();
 					w.WriteObjectStart();
-					((MyJsonWriter)w).Write("mirrorPos", Utils.ToVector2(transform.position));
+					w.Write("mirrorPos", Utils.ToVector2(transform.position));
 					w.WriteObjectEnd();
 					tracker.PostEvent("gotMirror", w.GetString());
 				}

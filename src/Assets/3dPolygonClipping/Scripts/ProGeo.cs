@@ -34,8 +34,8 @@ public class ProGeo : MonoBehaviour {
 			lineVec = nextPt - startPt;
 			startN = Math2D.PerpCCW(lineVec).normalized;
 
-			mesh.vertices[firstVert+0] = (Vector3) (startPt + startN*halfW);
-			mesh.vertices[firstVert+1] = (Vector3) (startPt - startN*halfW);
+			mesh.vertices[firstVert+0] = startPt + startN*halfW;
+			mesh.vertices[firstVert+1] = startPt - startN*halfW;
 			var v = ctrlPtTexVs[firstCtrl];
 			mesh.uv[firstVert+0] = new Vector2(0.0f, v);
 			mesh.uv[firstVert+1] = new Vector2(1.0f, v);
@@ -81,8 +81,8 @@ public class ProGeo : MonoBehaviour {
 			lineVec = nextPt - startPt;
 			startN = Math2D.PerpCCW(lineVec).normalized;
 
-			mesh.vertices[firstVert+2*numCtrlPts-2] = (Vector3) (nextPt + startN*halfW);
-			mesh.vertices[firstVert+2*numCtrlPts-1] = (Vector3) (nextPt - startN*halfW);
+			mesh.vertices[firstVert+2*numCtrlPts-2] = nextPt + startN*halfW;
+			mesh.vertices[firstVert+2*numCtrlPts-1] = nextPt - startN*halfW;
 			var v = ctrlPtTexVs[lastCtrl];
 			mesh.uv[firstVert+2*numCtrlPts-2] = new Vector2(0.0f, v);
 			mesh.uv[firstVert+2*numCtrlPts-1] = new Vector2(1.0f, v);
