@@ -37,7 +37,7 @@ public class ReflectingWidget : MonoBehaviour {
 
 			// update angle
 			Vector3 angles = transform.eulerAngles;
-			angles.z = 57.29578f * game.GetMirrorAngle();
+			angles.z = Mathf.Rad2Deg * game.GetMirrorAngle();
 			transform.eulerAngles = angles;
 		}
 	}
