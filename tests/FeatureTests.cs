@@ -1,10 +1,10 @@
-// One test for each job of shared/GUIDE.md, each through the host's own scene and commands.
+// One test for each of the game's features, each through the host's own scene and commands.
 using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class JobTests : IDisposable
+public class FeatureTests : IDisposable
 {
 	// from the start screen to the level select of the last played group
 	const string ToSelect = "wait 1\npress ReflectToggle\nwait 1\nclick\nwait 1\n";
@@ -12,9 +12,9 @@ public class JobTests : IDisposable
 	Host.Scene scene;
 	StringWriter screen = new StringWriter(), log = new StringWriter();
 	TextWriter stderr = Console.Error;
-	string prefs = Path.Combine(Path.GetTempPath(), "jobtests-" + Guid.NewGuid() + ".txt");
+	string prefs = Path.Combine(Path.GetTempPath(), "featuretests-" + Guid.NewGuid() + ".txt");
 
-	public JobTests () { Console.SetError(log); }
+	public FeatureTests () { Console.SetError(log); }
 
 	public void Dispose () {
 		Console.SetError(stderr);
