@@ -40,7 +40,7 @@ public class Footprints : MonoBehaviour {
 	{
 		if(state != "uninit" || !curveGen.enabled) return;
 		float totalSteps = Mathf.Floor(curveGen.curve.GetTotalLength()/curveGen.stepDistance);
-		if(curveGen.enabled && totalSteps > 0)
+		if(totalSteps > 0)
 		{
 			for(int i=0; i<totalSteps;i++)
 			{
